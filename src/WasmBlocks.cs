@@ -172,7 +172,7 @@ public class WasmAddAuthorsBlock : WasmBlock<AddAuthorsBlock>
     {
         get
         {
-            return Source.AuthorKeys.ToArray().Select(x => x.ToArray()).ToArray();
+            return Source.AuthorKeys.Select(k => k.ToArray()).ToArray();
         }
     }
 
