@@ -191,8 +191,7 @@ public static class WasmBlockParser
     /// </summary>
     public static object Parse(byte[] data)
     {
-        ReadOnlyMemory<byte> m = new(data);
-        var block = m.ReadBlock();
+        var block = new ReadOnlyMemory<byte>(data).ReadBlock();
 
         return Convert(block);
     }
